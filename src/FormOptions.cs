@@ -461,6 +461,8 @@ namespace FileMaster
 
 		private void comboExtension_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
+			// Removing the selected item leaves no selection: buttonDelExt_Click selects again.
+			if (comboExtension.SelectedIndex < 0) return;
 			m_CurrentIndex = comboExtension.SelectedIndex;
 			textProgram.Text = m_Editors[m_CurrentIndex];
 		}
