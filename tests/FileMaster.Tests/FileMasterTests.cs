@@ -207,6 +207,7 @@ namespace FileMaster.Tests
 			master = new FileMasterForm();
 			options = Get<FormOptions>(master, "m_FormOptions");
 			Assert.Equal(m_Folder, master.ImportFolder);
+			Assert.False(master.SavePathOption);
 			Get<RadioButton>(options, "radioButtonNone").Checked = true;
 			bool chunkrefShown = false;
 			options.Shown += delegate
@@ -216,7 +217,6 @@ namespace FileMaster.Tests
 			};
 			Assert.Equal(DialogResult.Cancel, options.ShowOptions());
 			Assert.True(chunkrefShown);
-			Assert.False(Get<CheckBox>(options, "checkSavePath").Checked);
 		}
 
 		[Fact]
