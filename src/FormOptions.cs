@@ -60,14 +60,11 @@ namespace FileMaster
 			InitializeComponent();
 
       // Options.xml, Editors.xsd and Editors.xml are all read from the program's launch folder.
-      // When Options.xml is absent the constructor stops here, so nothing below runs, including
-      // the master form link and the editor table.
+      // When Options.xml is absent the options keep their defaults.
       string dir = masterForm.LaunchDir;
       m_XmlFileName = dir + "\\Options.xml";
-      if (!File.Exists(m_XmlFileName))
-        return;
-
-      optionsSet.ReadXml(m_XmlFileName);
+      if (File.Exists(m_XmlFileName))
+        optionsSet.ReadXml(m_XmlFileName);
 			LoadOptions();
 
 			m_MasterForm = masterForm;
@@ -393,6 +390,7 @@ namespace FileMaster
 			this.radioButtonChunkzip2.TabIndex = 4;
 			this.radioButtonChunkzip2.Text = "Chunkzip2";
 			this.radioButtonChunkzip2.UseVisualStyleBackColor = true;
+			this.radioButtonChunkzip2.CheckedChanged += new System.EventHandler(this.radioButtonChunkzip2_CheckedChanged);
 			// 
 			// FormOptions
 			// 
@@ -469,6 +467,7 @@ namespace FileMaster
 
 		private void textProgram_TextChanged(object sender, System.EventArgs e)
 		{
+			if (m_CurrentIndex < 0) return;
 			m_Editors[m_CurrentIndex] = textProgram.Text;
 		}
 
@@ -479,7 +478,7 @@ namespace FileMaster
 				// A new extension must start with a dot and differ from the one currently
 				// selected.
 				if (comboExtension.Text.StartsWith(".") &&
-					(comboExtension.Text != m_Extensions[m_CurrentIndex]))
+					(m_CurrentIndex < 0 || comboExtension.Text != m_Extensions[m_CurrentIndex]))
 				{
 					m_Extensions[m_NExtensions] = comboExtension.Text;
 					m_Editors[m_NExtensions] = "";
@@ -503,6 +502,7 @@ namespace FileMaster
 
 		private void buttonDelExt_Click(object sender, System.EventArgs e)
 		{
+			if (m_CurrentIndex < 0) return;
 			comboExtension.Items.Remove(m_Extensions[m_CurrentIndex]);
 				
 			// Later entries shift down one place to close the gap. For example, deleting index 0
@@ -514,14 +514,15 @@ namespace FileMaster
 			}
 
 			m_NExtensions--;
-			// When the last entry was deleted, selection moves to the entry before it.
+			// When the last entry was deleted, selection moves to the entry before it, or to none
+			// (-1) when no entry is left.
 			if (m_CurrentIndex == m_NExtensions)
 				m_CurrentIndex--;
 			comboExtension.SelectedIndex = m_CurrentIndex;		
 
 			// The last row is removed rather than the selected one. The arrays are already
 			// compacted, and OK rewrites the remaining rows by position.
-			m_ds.Tables[0].Rows[m_NExtensions].Delete();
+			m_ds.Tables[0].Rows.RemoveAt(m_NExtensions);
 		}
 
 		private void buttonProgram_Click(object sender, System.EventArgs e)
@@ -535,7 +536,7 @@ namespace FileMaster
 			if (dlgResult == DialogResult.OK)
 			{
 				textProgram.Text = openFile.FileName;
-				m_Editors[m_CurrentIndex] = textProgram.Text;
+				if (m_CurrentIndex >= 0) m_Editors[m_CurrentIndex] = textProgram.Text;
 			}
 			openFile.Dispose();
 		}
@@ -579,13 +580,14 @@ namespace FileMaster
             }
             else if (option == "CompressionMode")
             {
-              // Only 0, 1, 2 and 4 select a radio button. Any other value leaves the buttons
+              // Only 0, 1, 2, 3 and 4 select a radio button. Any other value leaves the buttons
               // unchanged, but it is still stored in m_CompressionMode below.
               switch (valueInt)
               {
                 case 0 : radioButtonNone.Checked = true; break;
                 case 1 : radioButton10FBMode.Checked = true; break;
                 case 2 : radioButtonChunkzip.Checked = true; break;
+                case 3 : radioButtonChunkzip2.Checked = true; break;
                 case 4 : radioButtonChunkref.Checked = true; break;
               }
               m_CompressionMode = (ECompressionMode)valueInt;
@@ -650,6 +652,12 @@ namespace FileMaster
         {
           if (radioButtonChunkzip.Checked)
             m_CompressionMode = ECompressionMode.Chunkzip;
+        }
+
+        private void radioButtonChunkzip2_CheckedChanged(object sender, EventArgs e)
+        {
+          if (radioButtonChunkzip2.Checked)
+            m_CompressionMode = ECompressionMode.Chunkzip2;
         }
 
         private void radioButtonChunkref_CheckedChanged(object sender, EventArgs e)

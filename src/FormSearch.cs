@@ -281,9 +281,9 @@ namespace FileMaster
 		private string[] SearchInFileAndBig(string pattern, string path)
 		{
 			if (pattern == null) return null;
-			// A start path ending in "big" must be an existing file; any other path must be an
-			// existing folder.
-			if (path.EndsWith("big"))
+			// A start path ending in "big", in any case, must be an existing file; any other path
+			// must be an existing folder.
+			if (path.EndsWith("big", StringComparison.OrdinalIgnoreCase))
 			{
 				if (!File.Exists(path)) return null;
 			}
@@ -307,12 +307,14 @@ namespace FileMaster
 				directoriesToSearch_Count++)
 			{
 				statusBar.Text = "Searching " + directoriesToSearch[directoriesToSearch_Count];
-				string extension = Path.GetExtension(directoriesToSearch[directoriesToSearch_Count]);
-				// Only entries with no extension are read as folders. Every other entry is opened
-				// as a .big archive.
-				if (extension == "") //If extension length = 0, that means that we have to deal with just a directory
+				// Existing folders are read as folders, even with a dot in the name. Every other
+				// entry is opened as a .big archive.
+				if (Directory.Exists(directoriesToSearch[directoriesToSearch_Count]))
 				{
 					DirectoryInfo di = new DirectoryInfo(directoriesToSearch[directoriesToSearch_Count]);
+					// A folder that can't be read is skipped, and the search goes on.
+					try { di.GetDirectories(); }
+					catch (UnauthorizedAccessException) { continue; }
 					if (checkSubdir.Checked)
 					{
 						DirectoryInfo[] subdirs = di.GetDirectories();
@@ -344,15 +346,15 @@ namespace FileMaster
 						}
 					}
 				}
-				else //if extension ext in this case = ".big"
+				else //a .big archive
 				{
 					FifaBigFile big = new FifaBigFile(directoriesToSearch[directoriesToSearch_Count]);
 					FifaFile [] foundFiles = big.GetArchivedFiles(pattern, false);
 					for (int I = 0; I < foundFiles.Length && foundListCount < DIRECTORIES_TO_SEARCH_MAXCOUNT; I++)
 					{
 						// Archived matches are stored as "<archive path>\<inner name>".
-						// listFound_DoubleClick splits them at the first ".big", so both places
-						// must keep this format.
+						// listFound_DoubleClick splits them at the first ".big", in any case, so both
+						// places must keep this format.
 						foundList[foundListCount] = foundFiles[I].PhysicalName+"\\"+foundFiles[I].Name;
 						m_FoundListIsArchived[foundListCount] = true;
 						if (foundListCount++ == DIRECTORIES_TO_SEARCH_MAXCOUNT) break;;
@@ -384,7 +386,7 @@ namespace FileMaster
 				string fullName = listFound.SelectedItems[0].Text;
 				// For "C:\g\data.big\a\b.dat", bigName is "C:\g\data.big" and fileName is
 				// "a\b.dat".
-				int bigIndex = fullName.IndexOf(".big") + 4;
+				int bigIndex = fullName.IndexOf(".big", StringComparison.OrdinalIgnoreCase) + 4;
 				string bigName = fullName.Substring(0, bigIndex);
 				string fileName = fullName.Substring(bigIndex+1, fullName.Length - bigIndex-1);
 				string fileExport = m_MasterForm.ExportFolder + "\\" + fileName;

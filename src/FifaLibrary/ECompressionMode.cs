@@ -9,6 +9,7 @@ namespace FifaLibrary
 		None = 0,
 		Mode10FB = 1,
 		Chunkzip = 2,
+		Chunkzip2 = 3,
 		Chunkref = 4
 	}
 }

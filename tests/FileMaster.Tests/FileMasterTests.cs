@@ -101,12 +101,14 @@ namespace FileMaster.Tests
 		}
 
 		/// <summary>
-		/// one.dat in the start folder, sub\two.dat and sub\data.big holding x\three.dat.
+		/// one.dat in the start folder, sub\two.dat, sub\v1.2\four.dat and sub\data.big holding
+		/// x\three.dat.
 		/// </summary>
 		private string MakeTree()
 		{
 			File.WriteAllText(Path.Combine(m_Folder, "one.dat"), "1");
-			Directory.CreateDirectory(Path.Combine(m_Folder, "sub"));
+			Directory.CreateDirectory(Path.Combine(m_Folder, "sub", "v1.2"));
+			File.WriteAllText(Path.Combine(m_Folder, "sub", "v1.2", "four.dat"), "4");
 			File.WriteAllText(Path.Combine(m_Folder, "sub", "two.dat"), "2");
 			File.WriteAllText(Path.Combine(m_Folder, "sub", "other.txt"), "");
 			string big = Path.Combine(m_Folder, "sub", "data.big");
@@ -120,14 +122,15 @@ namespace FileMaster.Tests
 			string big = MakeTree();
 			string one = Path.Combine(m_Folder, "one.dat");
 			string two = Path.Combine(m_Folder, "sub", "two.dat");
+			string four = Path.Combine(m_Folder, "sub", "v1.2", "four.dat");
 			string three = big + "\\x\\three.dat";
 			FormSearch search = new FormSearch(new FileMasterForm());
 
 			Assert.Equal(new[] { one }, Search(search, "*.dat"));
 			Get<CheckBox>(search, "checkSubdir").Checked = true;
-			Assert.Equal(new[] { one, two, three }, Search(search, "*.dat"));
+			Assert.Equal(new[] { one, two, four, three }, Search(search, "*.dat"));
 			Get<RadioButton>(search, "radioFileOnly").Checked = true;
-			Assert.Equal(new[] { one, two }, Search(search, "*.dat"));
+			Assert.Equal(new[] { one, two, four }, Search(search, "*.dat"));
 			Get<RadioButton>(search, "radioBigOnly").Checked = true;
 			Assert.Equal(new[] { three }, Search(search, "*.dat"));
 		}
@@ -158,7 +161,7 @@ namespace FileMaster.Tests
 		[Fact]
 		public void DoubleClickExportsAnArchivedMatchAndOpensItsEditor()
 		{
-			MakeTree();
+			string big = MakeTree();
 			string edited = Path.Combine(m_Folder, "edited");
 			string editor = Path.Combine(m_Folder, "editor.sh");
 			File.WriteAllText(editor, "#!/bin/sh\necho \"$1\" > " + edited + ".tmp && mv " + edited + ".tmp " + edited + "\n");
@@ -184,6 +187,16 @@ namespace FileMaster.Tests
 			for (int i = 0; i < 100 && !File.Exists(edited); i++)
 				Thread.Sleep(100);
 			Assert.Equal(exported + "\n", File.ReadAllText(edited));
+
+			// The same from an archive named in upper case, as the start.
+			File.Delete(exported);
+			string upperBig = Path.Combine(m_Folder, "DATA.BIG");
+			File.Move(big, upperBig);
+			Get<TextBox>(search, "textStart").Text = upperBig;
+			Assert.Equal(new[] { upperBig + "\\x\\three.dat" }, Search(search, "three.dat"));
+			Get<ListView>(search, "listFound").Items[0].Selected = true;
+			Click(search, "listFound_DoubleClick");
+			Assert.True(File.Exists(exported));
 		}
 
 		[Fact]
@@ -217,6 +230,19 @@ namespace FileMaster.Tests
 			};
 			Assert.Equal(DialogResult.Cancel, options.ShowOptions());
 			Assert.True(chunkrefShown);
+
+			Get<RadioButton>(options, "radioButtonChunkzip2").Checked = true;
+			Click(options, "buttonOK_Click");
+			options = Get<FormOptions>(new FileMasterForm(), "m_FormOptions");
+			Assert.True(Get<RadioButton>(options, "radioButtonChunkzip2").Checked);
+
+			// With no Options.xml, OK still saves the editors.
+			File.Delete(Path.Combine(m_LaunchDir, "Options.xml"));
+			options = Get<FormOptions>(new FileMasterForm(), "m_FormOptions");
+			Get<ComboBox>(options, "comboExtension").Text = ".big";
+			Click(options, "buttonAddExt_Click");
+			Click(options, "buttonOK_Click");
+			Assert.Contains(".big", File.ReadAllText(Path.Combine(m_LaunchDir, "Editors.xml")));
 		}
 
 		[Fact]
@@ -242,6 +268,18 @@ namespace FileMaster.Tests
 			DataRowCollection rows = editors.Tables["Edit"].Rows;
 			Assert.Equal(2, rows.Count);
 			Assert.Equal(new object[] { ".dat", "dat-editor" }, rows[1].ItemArray);
+
+			// Del of every extension, and once more, then Add and OK.
+			for (int i = 0; i < 3; i++)
+				Click(options, "buttonDelExt_Click");
+			Get<TextBox>(options, "textProgram").Text = "none";
+			comboExtension.Text = ".big";
+			Click(options, "buttonAddExt_Click");
+			Click(options, "buttonOK_Click");
+			editors.Clear();
+			editors.ReadXml(Path.Combine(m_LaunchDir, "Editors.xml"));
+			Assert.Equal(1, rows.Count);
+			Assert.Equal(new object[] { ".big", "" }, rows[0].ItemArray);
 		}
 
 		[Fact]
