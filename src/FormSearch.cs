@@ -313,11 +313,11 @@ namespace FileMaster
 				{
 					DirectoryInfo di = new DirectoryInfo(directoriesToSearch[directoriesToSearch_Count]);
 					// A folder that can't be read is skipped, and the search goes on.
-					try { di.GetDirectories(); }
+					DirectoryInfo[] subdirs;
+					try { subdirs = di.GetDirectories(); }
 					catch (UnauthorizedAccessException) { continue; }
 					if (checkSubdir.Checked)
 					{
-						DirectoryInfo[] subdirs = di.GetDirectories();
 						for (int I = 0; I < subdirs.Length && directoriesToSearch_InitialCount < DIRECTORIES_TO_SEARCH_MAXCOUNT; I++)
 						{
 							directoriesToSearch[directoriesToSearch_InitialCount++] = subdirs[I].FullName;
