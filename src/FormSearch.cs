@@ -293,44 +293,44 @@ namespace FileMaster
 			}
 			const int DIRECTORIES_TO_SEARCH_MAXCOUNT = 10000;
 			string [] directoriesToSearch = new string[DIRECTORIES_TO_SEARCH_MAXCOUNT];
-			string [] foundList = new string[10000];
-			int directoriesToSearch_Count = 0;
-			directoriesToSearch[directoriesToSearch_Count] = path;
-			int directoriesToSearch_InitialCount = 1;
+			string [] foundList = new string[DIRECTORIES_TO_SEARCH_MAXCOUNT];
+			int directoryIndex = 0;
+			directoriesToSearch[directoryIndex] = path;
+			int directoriesToSearchCount = 1;
 			int foundListCount = 0;
 			
 			// The upper bound grows while the loop runs: subfolders and .big files are appended to
 			// directoriesToSearch and visited later in the same loop. This gives a breadth-first
 			// search capped at 10000 entries.
-			for (directoriesToSearch_Count= 0; 
-				directoriesToSearch_Count < directoriesToSearch_InitialCount; 
-				directoriesToSearch_Count++)
+			for (directoryIndex= 0; 
+				directoryIndex < directoriesToSearchCount; 
+				directoryIndex++)
 			{
-				statusBar.Text = "Searching " + directoriesToSearch[directoriesToSearch_Count];
+				statusBar.Text = "Searching " + directoriesToSearch[directoryIndex];
 				// Existing folders are read as folders, even with a dot in the name. Every other
 				// entry is opened as a .big archive.
-				if (Directory.Exists(directoriesToSearch[directoriesToSearch_Count]))
+				if (Directory.Exists(directoriesToSearch[directoryIndex]))
 				{
-					DirectoryInfo di = new DirectoryInfo(directoriesToSearch[directoriesToSearch_Count]);
+					DirectoryInfo di = new DirectoryInfo(directoriesToSearch[directoryIndex]);
 					// A folder that can't be read is skipped, and the search goes on.
 					DirectoryInfo[] subdirs;
 					try { subdirs = di.GetDirectories(); }
 					catch (UnauthorizedAccessException) { continue; }
 					if (checkSubdir.Checked)
 					{
-						for (int I = 0; I < subdirs.Length && directoriesToSearch_InitialCount < DIRECTORIES_TO_SEARCH_MAXCOUNT; I++)
+						for (int I = 0; I < subdirs.Length && directoriesToSearchCount < DIRECTORIES_TO_SEARCH_MAXCOUNT; I++)
 						{
-							directoriesToSearch[directoriesToSearch_InitialCount++] = subdirs[I].FullName;
-							if (directoriesToSearch_InitialCount == DIRECTORIES_TO_SEARCH_MAXCOUNT) break;
+							directoriesToSearch[directoriesToSearchCount++] = subdirs[I].FullName;
+							if (directoriesToSearchCount == DIRECTORIES_TO_SEARCH_MAXCOUNT) break;
 						}
 					}
 					if (radioBigOnly.Checked || radioFileAndBig.Checked)
 					{
 						FileInfo[] subfiles = di.GetFiles("*.big");
-						for (int I = 0; I < subfiles.Length && directoriesToSearch_InitialCount < DIRECTORIES_TO_SEARCH_MAXCOUNT; I++)
+						for (int I = 0; I < subfiles.Length && directoriesToSearchCount < DIRECTORIES_TO_SEARCH_MAXCOUNT; I++)
 						{
-							directoriesToSearch[directoriesToSearch_InitialCount++] = subfiles[I].FullName;
-							if (directoriesToSearch_InitialCount == DIRECTORIES_TO_SEARCH_MAXCOUNT) break;
+							directoriesToSearch[directoriesToSearchCount++] = subfiles[I].FullName;
+							if (directoriesToSearchCount == DIRECTORIES_TO_SEARCH_MAXCOUNT) break;
 						}
 					}
 					if (radioFileOnly.Checked || radioFileAndBig.Checked)
@@ -348,7 +348,7 @@ namespace FileMaster
 				}
 				else //a .big archive
 				{
-					FifaBigFile big = new FifaBigFile(directoriesToSearch[directoriesToSearch_Count]);
+					FifaBigFile big = new FifaBigFile(directoriesToSearch[directoryIndex]);
 					FifaFile [] foundFiles = big.GetArchivedFiles(pattern, false);
 					for (int I = 0; I < foundFiles.Length && foundListCount < DIRECTORIES_TO_SEARCH_MAXCOUNT; I++)
 					{
@@ -357,7 +357,7 @@ namespace FileMaster
 						// places must keep this format.
 						foundList[foundListCount] = foundFiles[I].PhysicalName+"\\"+foundFiles[I].Name;
 						m_FoundListIsArchived[foundListCount] = true;
-						if (foundListCount++ == DIRECTORIES_TO_SEARCH_MAXCOUNT) break;;
+						if (foundListCount++ == DIRECTORIES_TO_SEARCH_MAXCOUNT) break;
 					}
 					big = null;
 				}
