@@ -41,7 +41,7 @@ namespace FileMaster
 		private System.Windows.Forms.RadioButton radioButtonNone;
 		private System.Windows.Forms.RadioButton radioButtonChunkref;
 		private System.Windows.Forms.RadioButton radioButtonChunkzip;
-		private System.Windows.Forms.GroupBox groupBox1;
+		private System.Windows.Forms.GroupBox groupImportFolder;
 		private int m_NExtensions;
 		public FifaLibrary.ECompressionMode m_CompressionMode;
 		private string m_XmlFileName;
@@ -153,12 +153,12 @@ namespace FileMaster
 			this.radioButtonChunkzip = new System.Windows.Forms.RadioButton();
 			this.radioButton10FBMode = new System.Windows.Forms.RadioButton();
 			this.radioButtonNone = new System.Windows.Forms.RadioButton();
-			this.groupBox1 = new System.Windows.Forms.GroupBox();
+			this.groupImportFolder = new System.Windows.Forms.GroupBox();
 			this.optionsSet = new FifaLibrary.Options();
 			this.radioButtonChunkzip2 = new System.Windows.Forms.RadioButton();
 			this.groupEditors.SuspendLayout();
 			this.groupCompression.SuspendLayout();
-			this.groupBox1.SuspendLayout();
+			this.groupImportFolder.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.optionsSet)).BeginInit();
 			this.SuspendLayout();
 			// 
@@ -362,18 +362,18 @@ namespace FileMaster
 			this.radioButtonNone.UseVisualStyleBackColor = true;
 			this.radioButtonNone.CheckedChanged += new System.EventHandler(this.radioButtonNone_CheckedChanged);
 			// 
-			// groupBox1
+			// groupImportFolder
 			// 
-			this.groupBox1.Controls.Add(this.checkAutoExportFolder);
-			this.groupBox1.Controls.Add(this.textImportFolder);
-			this.groupBox1.Controls.Add(this.buttonImportFolder);
-			this.groupBox1.Controls.Add(this.checkSavePath);
-			this.groupBox1.Location = new System.Drawing.Point(12, 56);
-			this.groupBox1.Name = "groupBox1";
-			this.groupBox1.Size = new System.Drawing.Size(500, 80);
-			this.groupBox1.TabIndex = 18;
-			this.groupBox1.TabStop = false;
-			this.groupBox1.Text = "Default Import / Export Folder";
+			this.groupImportFolder.Controls.Add(this.checkAutoExportFolder);
+			this.groupImportFolder.Controls.Add(this.textImportFolder);
+			this.groupImportFolder.Controls.Add(this.buttonImportFolder);
+			this.groupImportFolder.Controls.Add(this.checkSavePath);
+			this.groupImportFolder.Location = new System.Drawing.Point(12, 56);
+			this.groupImportFolder.Name = "groupImportFolder";
+			this.groupImportFolder.Size = new System.Drawing.Size(500, 80);
+			this.groupImportFolder.TabIndex = 18;
+			this.groupImportFolder.TabStop = false;
+			this.groupImportFolder.Text = "Default Import / Export Folder";
 			// 
 			// optionsSet
 			// 
@@ -396,7 +396,7 @@ namespace FileMaster
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(520, 281);
-			this.Controls.Add(this.groupBox1);
+			this.Controls.Add(this.groupImportFolder);
 			this.Controls.Add(this.groupCompression);
 			this.Controls.Add(this.groupEditors);
 			this.Controls.Add(this.buttonCancel);
@@ -408,8 +408,8 @@ namespace FileMaster
 			this.groupEditors.PerformLayout();
 			this.groupCompression.ResumeLayout(false);
 			this.groupCompression.PerformLayout();
-			this.groupBox1.ResumeLayout(false);
-			this.groupBox1.PerformLayout();
+			this.groupImportFolder.ResumeLayout(false);
+			this.groupImportFolder.PerformLayout();
 			((System.ComponentModel.ISupportInitialize)(this.optionsSet)).EndInit();
 			this.ResumeLayout(false);
 		}
@@ -441,8 +441,7 @@ namespace FileMaster
 			folderBrowser.SelectedPath = textImportFolder.Text;
 			folderBrowser.ShowNewFolderButton = true;
 			folderBrowser.Description = "Select the default import / export folder";
-			DialogResult dlgResult = folderBrowser.ShowDialog(this);
-			if (dlgResult == DialogResult.OK)
+			if (folderBrowser.ShowDialog(this) == DialogResult.OK)
 			{
 				textImportFolder.Text = folderBrowser.SelectedPath;
 			}
@@ -453,7 +452,7 @@ namespace FileMaster
 		{
 			folderBrowser.ShowNewFolderButton = true;
 			folderBrowser.Description = "Select the default export folder";
-			DialogResult dlgResult = folderBrowser.ShowDialog(this);
+			folderBrowser.ShowDialog(this);
 			folderBrowser.Dispose();		
 		}
 
@@ -532,8 +531,7 @@ namespace FileMaster
 			openFile.FilterIndex = 1;
 			openFile.RestoreDirectory = true;
 			openFile.Title = "Select Editor";
-			DialogResult dlgResult = openFile.ShowDialog(this);
-			if (dlgResult == DialogResult.OK)
+			if (openFile.ShowDialog(this) == DialogResult.OK)
 			{
 				textProgram.Text = openFile.FileName;
 				if (m_CurrentIndex >= 0) m_Editors[m_CurrentIndex] = textProgram.Text;
@@ -556,8 +554,6 @@ namespace FileMaster
             catch { valueInt = 0; }
 
             bool valueBool = valueInt != 0;
-
-            string valueDefault = optionsSet.DataTableOpt[i].Default;
 
             if (option == "ExportFolderAuto")
             {
@@ -618,10 +614,7 @@ namespace FileMaster
             else if (option == "PreservePath")
               optionsSet.DataTableOpt[i].Value = m_PreservePath ? "1" : "0";
             else if (option == "CompressionMode")
-            {
-              int value = (int)m_CompressionMode;
-              optionsSet.DataTableOpt[i].Value = value.ToString();
-            }
+              optionsSet.DataTableOpt[i].Value = ((int)m_CompressionMode).ToString();
 
           }
 

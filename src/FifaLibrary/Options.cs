@@ -50,7 +50,6 @@ namespace FifaLibrary
 			// A missing value reads as DBNull, which ToString turns into "".
 			public string Option { get { return this["Option"].ToString(); } }
 			public string Value { get { return this["Value"].ToString(); } set { this["Value"] = value; } }
-			public string Default { get { return this["Default"].ToString(); } }
 		}
 	}
 }
